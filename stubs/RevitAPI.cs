@@ -30,7 +30,7 @@ namespace Autodesk.Revit.DB
 
         public Document EditFamily(Family family)
         {
-            if (InTransaction) throw new InvalidOperationException("EditFamily while a transaction is open.");
+            if (InTransaction) throw new InvalidOperationException("A transaction is open.");
             string guids = string.Join("\n", family.GetEntitySchemaGuids());
             return new Document(family.Name) { text = family.Name + "\n" + family.FamilyCategory.Name + "\n" + guids };
         }
@@ -175,7 +175,7 @@ namespace Autodesk.Revit.UI
 
     public static class TaskDialog
     {
-        // A line Yes or No on the console is that button; anything else closes the dialog.
+        // A console line Yes or No is that button; anything else closes the dialog.
         public static TaskDialogResult Show(string title, string mainInstruction, TaskDialogCommonButtons buttons)
         {
             Console.WriteLine(title + ": " + mainInstruction);
@@ -199,7 +199,7 @@ namespace Autodesk.Revit.UI.Selection
     {
         internal Document Document;
 
-        // Reads an element's name; when no element that the filter allows has it, the pick is abandoned.
+        // Picks the first element named on the console that the filter allows.
         public Reference PickObject(ObjectType objectType, ISelectionFilter selectionFilter)
         {
             Console.WriteLine("Pick an element by name:");

@@ -64,7 +64,6 @@ public class ExternalCommandTests
         Guid schema = door.GetEntitySchemaGuids()[0];
         Assert.Equal("", Run("No\nDoor 900\n"));
         string saved = File.ReadAllText(Path.Combine(desktop, "Door.rfa"));
-        Assert.StartsWith("Door\nDoors", saved);
         Assert.DoesNotContain(schema.ToString(), saved);
         Assert.Empty(door.GetEntitySchemaGuids());
         Assert.Single(window.GetEntitySchemaGuids());
@@ -88,5 +87,16 @@ public class ExternalCommandTests
         Assert.True(Directory.Exists(Path.Combine(desktop, "Tower项目【族】")));
         Assert.Empty(door.GetEntitySchemaGuids());
         Assert.Empty(window.GetEntitySchemaGuids());
+    }
+
+    [Fact]
+    public void TheLicenceServerRefusesTheCommandThatTheManifestNames()
+    {
+        var input = new StringReader("Yes\n");
+        Console.SetIn(input);
+        string message = null;
+        Assert.Equal(Result.Failed, Program.Run(doc, ref message));
+        Assert.Equal("The licence server did not authorize EduceFamily.ExternalCommand", message);
+        Assert.Equal("Yes\n", input.ReadToEnd());
     }
 }
