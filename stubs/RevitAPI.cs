@@ -142,7 +142,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
 namespace Autodesk.Revit.UI
 {
-    public enum Result { Failed = -1, Succeeded, Cancelled }
+    public enum Result { Failed = -1, Succeeded }
 
     public interface IExternalCommand
     {

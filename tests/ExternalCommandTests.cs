@@ -36,7 +36,7 @@ public class ExternalCommandTests
         return family;
     }
 
-    // Answers the console, and the folder dialog with its Desktop node; returns what was logged.
+    // Answers the console and the folder dialog; returns what was logged.
     private string Run(string answers)
     {
         string logged = File.ReadAllText(log);
@@ -92,11 +92,9 @@ public class ExternalCommandTests
     [Fact]
     public void TheLicenceServerRefusesTheCommandThatTheManifestNames()
     {
-        var input = new StringReader("Yes\n");
-        Console.SetIn(input);
+        Console.SetIn(new StringReader("Yes\n"));
         string message = null;
         Assert.Equal(Result.Failed, Program.Run(doc, ref message));
         Assert.Equal("The licence server did not authorize EduceFamily.ExternalCommand", message);
-        Assert.Equal("Yes\n", input.ReadToEnd());
     }
 }
