@@ -140,8 +140,14 @@ namespace EduceFamily
                         // existing file of the same name makes SaveAs throw, which goes to the
                         // outer catch.
                         var famileDoc = doc.EditFamily(family);
-                        famileDoc.SaveAs(Path.Combine(folderPath, family.Name + ".rfa"));
-                        famileDoc.Close(false);
+                        try
+                        {
+                            famileDoc.SaveAs(Path.Combine(folderPath, family.Name + ".rfa"));
+                        }
+                        finally
+                        {
+                            famileDoc.Close(false);
+                        }
                     }
                 }
 

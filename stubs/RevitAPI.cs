@@ -22,6 +22,7 @@ namespace Autodesk.Revit.DB
     {
         internal List<Element> Elements = new List<Element>();
         internal bool InTransaction;
+        public static int OpenFamilies;
         private string text;
 
         public Document(string title) { Title = title; }
@@ -32,6 +33,7 @@ namespace Autodesk.Revit.DB
         {
             if (InTransaction) throw new InvalidOperationException("A transaction is open.");
             string guids = string.Join("\n", family.GetEntitySchemaGuids());
+            OpenFamilies++;
             return new Document(family.Name) { text = family.Name + "\n" + family.FamilyCategory.Name + "\n" + guids };
         }
 
@@ -41,7 +43,7 @@ namespace Autodesk.Revit.DB
             File.WriteAllText(filepath, text);
         }
 
-        public bool Close(bool saveModified) { return true; }
+        public void Close(bool saveModified) { OpenFamilies--; }
     }
 
     public class Element

@@ -68,6 +68,7 @@ public class ExternalCommandTests
         Assert.Empty(door.GetEntitySchemaGuids());
         Assert.Single(window.GetEntitySchemaGuids());
         Assert.Contains("File exists", Run("No\nDoor 900\n"));
+        Assert.Equal(0, Document.OpenFamilies);
     }
 
     [Fact]
