@@ -66,13 +66,13 @@ namespace EduceFamily
                             if (guids.Count > 0)
                             {
 
-                                foreach (var itemGuids in guids)
+                                foreach (var guid in guids)
                                 {
                                     // A schema that cannot be looked up or read for this family is
                                     // skipped, so one bad entry does not stop the rest.
                                     try
                                     {
-                                        Schema schema = Schema.Lookup(itemGuids);
+                                        Schema schema = Schema.Lookup(guid);
                                         Entity entity = item.GetEntity(schema);
                                         item.DeleteEntity(entity.Schema);
                                     }
@@ -119,11 +119,11 @@ namespace EduceFamily
                         {
                             Transaction transaction = new Transaction(doc, "导出项目族-单个导出");
                             transaction.Start();
-                            foreach (var itemGuids in guids)
+                            foreach (var guid in guids)
                             {
                                 try
                                 {
-                                    Schema schema = Schema.Lookup(itemGuids);
+                                    Schema schema = Schema.Lookup(guid);
                                     Entity entity = family.GetEntity(schema);
                                     family.DeleteEntity(entity.Schema);
                                 }
