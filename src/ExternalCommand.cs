@@ -55,10 +55,10 @@ namespace EduceFamily
                         }
                         // Every Family in the document is collected, including families with no
                         // placed instances.
-                        List<Family> familys = new FilteredElementCollector(doc).OfClass(typeof(Family)).Cast<Family>().ToList();
+                        List<Family> families = new FilteredElementCollector(doc).OfClass(typeof(Family)).Cast<Family>().ToList();
                         Transaction transaction = new Transaction(doc, "导出项目族-单个导出");
                         transaction.Start();
-                        foreach (var item in familys)
+                        foreach (var item in families)
                         {
                             // Extensible-storage entities are deleted so the saved .rfa files
                             // carry none of this project's attached data.
@@ -86,7 +86,7 @@ namespace EduceFamily
                         // Committed before SaveFamily, because EditFamily cannot open a family
                         // while a transaction is open in this document.
                         transaction.Commit();
-                        SaveFamily(familys, doc, folderPath);
+                        SaveFamily(families, doc, folderPath);
                     }
 
 
@@ -139,14 +139,14 @@ namespace EduceFamily
                         // Saved straight into the chosen folder with no category subfolder; an
                         // existing file of the same name makes SaveAs throw, which goes to the
                         // outer catch.
-                        var famileDoc = doc.EditFamily(family);
+                        var familyDoc = doc.EditFamily(family);
                         try
                         {
-                            famileDoc.SaveAs(Path.Combine(folderPath, family.Name + ".rfa"));
+                            familyDoc.SaveAs(Path.Combine(folderPath, family.Name + ".rfa"));
                         }
                         finally
                         {
-                            famileDoc.Close(false);
+                            familyDoc.Close(false);
                         }
                     }
                 }
@@ -165,10 +165,10 @@ namespace EduceFamily
         /// Exports each family to foldPath\&lt;category&gt;\&lt;name&gt;.rfa; one failure is
         /// counted and named, and the loop goes on to the next family.
         /// </summary>
-        public void SaveFamily(List<Family> familys, Document doc, string foldPath)
+        public void SaveFamily(List<Family> families, Document doc, string foldPath)
         {
-            int total = familys.Count;
-            int sucessfulCount = 0;
+            int total = families.Count;
+            int successfulCount = 0;
             int failCount = 0;
             string failText = "";
             //设置起始值【总族文件数】
@@ -186,15 +186,15 @@ namespace EduceFamily
                 {
                     // Families whose category names match share one folder, which is created on
                     // first use.
-                    string foldPathCat = Path.Combine(foldPath, familys[i].FamilyCategory.Name);
+                    string foldPathCat = Path.Combine(foldPath, families[i].FamilyCategory.Name);
                     if (!Directory.Exists(foldPathCat))
                     {
                         Directory.CreateDirectory(foldPathCat);
                     }
-                    familyDoc = doc.EditFamily(familys[i]);
-                    familyDoc.SaveAs(Path.Combine(foldPathCat, familys[i].Name + ".rfa"));
+                    familyDoc = doc.EditFamily(families[i]);
+                    familyDoc.SaveAs(Path.Combine(foldPathCat, families[i].Name + ".rfa"));
                     familyDoc.Close(false);
-                    sucessfulCount++;
+                    successfulCount++;
                 }
                 catch
                 {
@@ -205,7 +205,7 @@ namespace EduceFamily
                         familyDoc.Close(false);
                     }
                     failCount++;
-                    failText = failText + familys[i].Name + "\n";
+                    failText = failText + families[i].Name + "\n";
                 }
 
                 // The index is zero-based, so the label adds one: the third family shows "3/10"
@@ -217,7 +217,7 @@ namespace EduceFamily
             }
             // The summary is shown before the progress bar closes; failText lists one failed
             // family name per line.
-            System.Windows.Forms.MessageBox.Show("导出完毕,成功" + sucessfulCount + "个，失败" + failCount + "个,失败族名称如下：\n" + failText);
+            System.Windows.Forms.MessageBox.Show("导出完毕,成功" + successfulCount + "个，失败" + failCount + "个,失败族名称如下：\n" + failText);
             myProgressBar1.CloseProgressBar();
         }
     }
