@@ -49,7 +49,7 @@ public class ExternalCommandTests
             timer.Stop();
             var tree = dialog.Controls.OfType<TreeView>().First();
             tree.SelectedNode = tree.Nodes[0];
-            ((Button)dialog.AcceptButton).PerformClick();
+            dialog.AcceptButton.PerformClick();
         };
         string message = null;
         var data = new RevitProfessionalWorkData(new ExternalCommandData(new UIApplication(new UIDocument(doc))));
